@@ -260,7 +260,7 @@ namespace com.lantavik.gamemgmt
 			}
 		}
 
-		public void PlayThemeInChannel(string soundName, int channel)
+		public void PlayThemeInChannel(string soundName, int channel = 0)
 		{
 			AudioManagerClip soundInChannel = GetThemePlayingInChannel(channel);
 			// A different theme is already playing on the channel, so it is faded out before the

@@ -58,6 +58,7 @@ namespace com.lantavik.travelchef
             modal.ResetModal();
 
             gameManager = TravelChefGameManager.instance;
+            gamePlayManager = GamePlayManager.instance;
 
             panelPromo.SetActive(false);
             panelSuccess.SetActive(false);

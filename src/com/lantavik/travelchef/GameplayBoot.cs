@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace com.lantavik.travelchef
+{
+    public class GameplayBoot : MonoBehaviour
+    {
+        public HelpPointerScriptTutorial helpPointerScriptTutorial;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace com.lantavik.travelchef
+{
+    public class SwipeHelper : MonoBehaviour
+    {
+    }
+}

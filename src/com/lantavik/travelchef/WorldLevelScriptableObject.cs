@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace com.lantavik.travelchef
+{
+    public class WorldLevelScriptableObject : ScriptableObject
+    {
+        public int levelNumber;
+    }
+}
