@@ -253,13 +253,6 @@ namespace UnityEngine
 
         public Transform root { get { return parentField == null ? this : parentField.root; } }
 
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
             GameObject.ChangeHierarchy(gameObject, () =>
