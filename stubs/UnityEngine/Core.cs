@@ -209,7 +209,7 @@ namespace UnityEngine
             };
             try
             {
-                return JsonConvert.DeserializeObject<T>(json, settings);
+                return Newtonsoft.Json.Linq.JToken.Parse(json).ToObject<T>(JsonSerializer.Create(settings));
             }
             catch (JsonException e)
             {
