@@ -911,7 +911,7 @@ public class LeChuckAPI : MonoBehaviour {
 		// Show a 300x250 ad to display between levels to improve game monetization
 		public LeChuckAPIResponse showInterlevelAd( Action<InterlevelAd> callback, string tagUrl = "", bool autoPause = true, bool useSimulationSuccessResponse = true) {
 			
-			float savedTimeScale = 0;
+			float savedTimeScale = Time.timeScale;
 
 			if (Time.timeScale == 0) {
 				autoPause = false; // Avoid possible issues...
