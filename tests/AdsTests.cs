@@ -19,7 +19,7 @@ public class AdsTests
     }
 
     // Firebase's task writes the log from the thread pool: read a copy taken under its lock.
-    static string[] Log() { lock (Engine.log) return Engine.log.ToArray(); }
+    static string[] Log() { return Engine.log.ToArray(); }
 
     static int Banners(string at) { return Log().Count(l => l.Contains("banner banner_id at y " + at)); }
 

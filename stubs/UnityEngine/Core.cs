@@ -155,8 +155,7 @@ namespace UnityEngine
         private static void Write(string level, object message)
         {
             string line = level + ": " + message;
-            lock (Engine.log)
-                Engine.log.Add(line);
+            Engine.log.Enqueue(line);
             Console.WriteLine(line);
         }
 

@@ -2,6 +2,7 @@
 // Engine.Frame to run a frame (Start, Update, coroutines, LateUpdate) and advance time.
 // Engine.Reset starts again from a fresh engine state. Not part of Unity's API.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -15,8 +16,9 @@ namespace UnityEngine
 
         public static int frameCount { get; private set; }
 
-        /// <summary>Every line written through Debug, prefixed with its level ("Log: ", "Warning: ", "Error: ").</summary>
-        public static readonly List<string> log = new List<string>();
+        /// <summary>Every line written through Debug, prefixed with its level ("Log: ", "Warning: ", "Error: ");
+        /// safe to read while a thread-pool continuation writes.</summary>
+        public static readonly ConcurrentQueue<string> log = new ConcurrentQueue<string>();
         /// <summary>Calls made through Application.ExternalCall, which a host may answer as the web page would.</summary>
         public static readonly List<KeyValuePair<string, object[]>> externalCalls = new List<KeyValuePair<string, object[]>>();
         public static readonly List<string> externalEvals = new List<string>();
@@ -33,8 +35,7 @@ namespace UnityEngine
             objects.Clear();
             nextFrame.Clear();
             frameCount = 0;
-            lock (log)
-                log.Clear();
+            log.Clear();
             externalCalls.Clear();
             externalEvals.Clear();
             openedUrls.Clear();
