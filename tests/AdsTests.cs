@@ -18,7 +18,7 @@ public class AdsTests
         return GameManager.instance.adsManager;
     }
 
-    // Firebase's task writes the log from the thread pool: read a copy taken under its lock.
+    // Firebase's task writes the log from the thread pool: read a copy.
     static string[] Log() { return Engine.log.ToArray(); }
 
     static int Banners(string at) { return Log().Count(l => l.Contains("banner banner_id at y " + at)); }
