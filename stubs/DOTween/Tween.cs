@@ -4,7 +4,6 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Linear,
         OutCirc,
     }
 
@@ -15,16 +14,12 @@ namespace DG.Tweening
         }
     }
 
-    public class Tweener : Tween
-    {
-    }
-
     public static class ShortcutExtensions
     {
-        public static Tweener DOLocalMove(this UnityEngine.Transform target, UnityEngine.Vector3 endValue, float duration, bool snapping = false)
+        public static Tween DOLocalMove(this UnityEngine.Transform target, UnityEngine.Vector3 endValue, float duration, bool snapping = false)
         {
             target.localPosition = endValue;
-            return new Tweener();
+            return new Tween();
         }
 
         public static T SetEase<T>(this T tween, Ease ease) where T : Tween

@@ -6,8 +6,6 @@ namespace Sirenix.OdinInspector
 {
     public enum ButtonSizes
     {
-        Small,
-        Medium,
         Large,
     }
 

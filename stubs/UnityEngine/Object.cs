@@ -49,11 +49,6 @@ namespace UnityEngine
             return RuntimeHelpers.GetHashCode(this);
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static void Destroy(Object obj)
         {
             DestroyImmediate(obj);
