@@ -27,7 +27,7 @@ namespace AudienceNetwork
 
     public abstract class AdBase
     {
-        public readonly string placementId;
+        protected readonly string placementId;
         protected bool loaded;
         protected bool disposed;
 

@@ -38,13 +38,8 @@ namespace UnityEngine.SceneManagement
         /// <summary>Loads the scene at the start of the next frame.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            AsyncOperation operation = new AsyncOperation();
-            Engine.Later(() =>
-            {
-                LoadScene(sceneName);
-                operation.isDone = true;
-            });
-            return operation;
+            Engine.Later(() => LoadScene(sceneName));
+            return new AsyncOperation();
         }
 
         internal static void Reset()

@@ -74,7 +74,6 @@ namespace UnityEngine
         private static float scale = 1;
 
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
         public static float unscaledTime { get { return (float)unscaledTimeExact; } }
         public static float unscaledDeltaTime { get; private set; }
 
@@ -88,15 +87,14 @@ namespace UnityEngine
         {
             unscaledDeltaTime = seconds;
             unscaledTimeExact += seconds;
-            deltaTime = seconds * scale;
-            time += deltaTime;
+            time += seconds * scale;
         }
 
         internal static void Reset()
         {
             unscaledTimeExact = 0;
             scale = 1;
-            time = deltaTime = unscaledDeltaTime = 0;
+            time = unscaledDeltaTime = 0;
         }
     }
 
@@ -174,7 +172,7 @@ namespace UnityEngine
     {
         public static AsyncOperation UnloadUnusedAssets()
         {
-            return new AsyncOperation { isDone = true };
+            return new AsyncOperation();
         }
     }
 

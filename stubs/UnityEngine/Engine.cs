@@ -14,7 +14,7 @@ namespace UnityEngine
         private static readonly List<Action> nextFrame = new List<Action>();
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
 
         /// <summary>Every line written through Debug, prefixed with its level ("Log: ", "Warning: ", "Error: ");
         /// safe to read while a thread-pool continuation writes.</summary>
@@ -83,7 +83,7 @@ namespace UnityEngine
         }
 
         /// <summary>Queues an action for the start of the next frame.</summary>
-        public static void Later(Action action)
+        internal static void Later(Action action)
         {
             nextFrame.Add(action);
         }

@@ -111,6 +111,5 @@ namespace UnityEngine
 
     public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
     }
 }
