@@ -4,7 +4,7 @@ using com.lantavik.gamemgmt;
 namespace com.lantavik.travelchef
 {
     /// <summary>
-    /// Travel Chef player state, kept in memory: supply boxes, bubbles, current world and stars per level.
+    /// The game's player state, kept in memory: supply boxes, bubbles, current world and stars per level.
     /// </summary>
     public class TCPlayerPrefs : GamePlayerPrefs
     {

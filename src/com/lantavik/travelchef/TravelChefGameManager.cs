@@ -5,7 +5,7 @@ using com.lantavik.ui;
 namespace com.lantavik.travelchef
 {
     /// <summary>
-    /// The game's manager: the shared modals, the config and the Travel Chef player prefs.
+    /// The game's manager: the shared modals, the config and the game's player prefs.
     /// </summary>
     public class TravelChefGameManager : GameManager
     {
