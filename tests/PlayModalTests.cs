@@ -5,101 +5,113 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using H = com.lantavik.ui.ModalsManagerHandler;
+using ModalsManagerHandler = com.lantavik.ui.ModalsManagerHandler;
 
 public class PlayModalTests
 {
-    static TravelChefGameManager gm;
+    static TravelChefGameManager gameManager;
     static TCGetSupplyBoxModal box;
     static GenericModal bestiary;
     static TCEndGameModal end;
     static TCCheatGameModal cheat;
     static GamePlayManager play;
 
-    static GameObject C(GameObject p, string n) => Program.Child(p, n);
-    static T A<T>(GameObject p) where T : Component => C(p, "x").AddComponent<T>();
-    static T[] N<T>(GameObject p) where T : Component => new[] { A<T>(p), A<T>(p), A<T>(p) };
-    static GameObject M(GameObject p, string n)
+    static GameObject Child(GameObject parent, string name) => Program.Child(parent, name);
+    static T AddComponentOnChild<T>(GameObject parent) where T : Component => Child(parent, "x").AddComponent<T>();
+    static T[] AddComponentOnThreeChildren<T>(GameObject parent) where T : Component =>
+        new[] { AddComponentOnChild<T>(parent), AddComponentOnChild<T>(parent), AddComponentOnChild<T>(parent) };
+    static GameObject ModalChild(GameObject parent, string name)
     {
-        GameObject go = C(p, n);
-        go.AddComponent<GenericModal>();
-        A<GenericModalChild>(go);
-        return go;
+        GameObject child = Child(parent, name);
+        child.AddComponent<GenericModal>();
+        AddComponentOnChild<GenericModalChild>(child);
+        return child;
     }
 
-    // Boot; play scene "TC6Game" at level lv.
-    static void Boot(int lv, bool tut = false, bool failAds = false)
+    // Boot; play scene "TC6Game" at the given level.
+    static void Boot(int level, bool tutorial = false, bool failAds = false)
     {
         Program.Start(RuntimePlatform.Android);
         AdSettings.failLoads = failAds;
-        gm = TravelChefGameManager.instance;
-        var b = gm.gameObject;
-        gm.modalViewedVideo = M(b, "v").AddComponent<TCViewedVideoModal>();
-        var s = M(b, "s");
-        s.AddComponent<Animator>();
-        gm.modalGetSupplyBox = s.GetComponent<GenericModal>();
-        box = s.AddComponent<TCGetSupplyBoxModal>();
-        box.videoButton = A<Button>(s); box.bubbleNotification = A<Text>(s);
-        box.bulbImageON = A<Image>(s); box.bulbImageOFF = A<Image>(s);
-        (gm.modalsManagerHandler = A<H>(b)).modals = new[] { bestiary = M(b, "bestiary").GetComponent<GenericModal>() };
-        SceneManager.sceneLoaded += (sc, m) => { if (sc.name == "TC6Game") BuildPlay(lv, tut); };
-        gm.loaderManager.OpenScene("TC6Game");
+        gameManager = TravelChefGameManager.instance;
+        GameObject managerObject = gameManager.gameObject;
+        gameManager.modalViewedVideo = ModalChild(managerObject, "v").AddComponent<TCViewedVideoModal>();
+        GameObject supplyBoxObject = ModalChild(managerObject, "s");
+        supplyBoxObject.AddComponent<Animator>();
+        gameManager.modalGetSupplyBox = supplyBoxObject.GetComponent<GenericModal>();
+        box = supplyBoxObject.AddComponent<TCGetSupplyBoxModal>();
+        box.videoButton = AddComponentOnChild<Button>(supplyBoxObject);
+        box.bubbleNotification = AddComponentOnChild<Text>(supplyBoxObject);
+        box.bulbImageON = AddComponentOnChild<Image>(supplyBoxObject);
+        box.bulbImageOFF = AddComponentOnChild<Image>(supplyBoxObject);
+        (gameManager.modalsManagerHandler = AddComponentOnChild<ModalsManagerHandler>(managerObject)).modals =
+            new[] { bestiary = ModalChild(managerObject, "bestiary").GetComponent<GenericModal>() };
+        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "TC6Game") BuildPlay(level, tutorial); };
+        gameManager.loaderManager.OpenScene("TC6Game");
         Engine.Run(1);
     }
 
     static void BuildPlay(int level, bool tutorial)
     {
-        var r = new GameObject("P"); r.SetActive(false);
-        play = r.AddComponent<GamePlayManager>();
+        GameObject root = new GameObject("P"); root.SetActive(false);
+        play = root.AddComponent<GamePlayManager>();
         (play.levelConfig = ScriptableObject.CreateInstance<WorldLevelScriptableObject>()).levelNumber = level;
-        var t = play.tutorialObject = r.AddComponent<HelpPointerScriptTutorial>();
-        t.showTutorial = tutorial;
-        (t.pointer = C(r, "p")).SetActive(false);
-        (play.gameplayBoot = r.AddComponent<GameplayBoot>()).helpPointerScriptTutorial = t;
-        var e = M(r, "end");
-        end = e.AddComponent<TCEndGameModal>();
-        end.starsColor = N<Image>(e); end.starsEmpty = N<Image>(e); end.starsTexts = N<Text>(e);
-        end.panelSuccess = C(e, "win"); end.panelFail = C(e, "f"); end.panelPromo = C(e, "pr");
-        (end.pleaseWaitPanel = C(e, "w")).SetActive(false); end.buttonNextLevel = A<Button>(e); end.chefAnimator = A<Animator>(e);
-        end.bestiaryBubble = C(e, "b"); end.helpObject = C(e, "h"); end.useHelpObject = C(e, "u"); end.getHelpObject = C(e, "g");
-        var c = M(r, "c");
-        (cheat = c.AddComponent<TCCheatGameModal>()).framerateCounter = A<Text>(c);
-        r.SetActive(true);
+        HelpPointerScriptTutorial tutorialObject =
+            play.tutorialObject = root.AddComponent<HelpPointerScriptTutorial>();
+        tutorialObject.showTutorial = tutorial;
+        (tutorialObject.pointer = Child(root, "p")).SetActive(false);
+        (play.gameplayBoot = root.AddComponent<GameplayBoot>()).helpPointerScriptTutorial = tutorialObject;
+        GameObject endObject = ModalChild(root, "end");
+        end = endObject.AddComponent<TCEndGameModal>();
+        end.starsColor = AddComponentOnThreeChildren<Image>(endObject);
+        end.starsEmpty = AddComponentOnThreeChildren<Image>(endObject);
+        end.starsTexts = AddComponentOnThreeChildren<Text>(endObject);
+        end.panelSuccess = Child(endObject, "win"); end.panelFail = Child(endObject, "f");
+        end.panelPromo = Child(endObject, "pr");
+        (end.pleaseWaitPanel = Child(endObject, "w")).SetActive(false);
+        end.buttonNextLevel = AddComponentOnChild<Button>(endObject);
+        end.chefAnimator = AddComponentOnChild<Animator>(endObject);
+        end.bestiaryBubble = Child(endObject, "b"); end.helpObject = Child(endObject, "h");
+        end.useHelpObject = Child(endObject, "u"); end.getHelpObject = Child(endObject, "g");
+        GameObject cheatObject = ModalChild(root, "c");
+        (cheat = cheatObject.AddComponent<TCCheatGameModal>()).framerateCounter =
+            AddComponentOnChild<Text>(cheatObject);
+        root.SetActive(true);
     }
 
     static int Loads() => Engine.log.Count(l => l.Contains("Requested video"));
-    static bool On(Component c) => c.gameObject.activeSelf;
-    static bool On(GameObject g) => g.activeSelf;
-    static TCPlayerPrefs P => gm.GetPlayerPrefs();
+    static bool On(Component component) => component.gameObject.activeSelf;
+    static bool On(GameObject gameObject) => gameObject.activeSelf;
+    static TCPlayerPrefs Prefs => gameManager.GetPlayerPrefs();
 
     [Fact]
     public void SupplyBoxPollsVideoGivesBoxClosesLinked()
     {
         Boot(1, failAds: true);
-        var m = gm.modalGetSupplyBox;
-        var a = box.GetComponent<Animator>();
+        GenericModal modal = gameManager.modalGetSupplyBox;
+        Animator animator = box.GetComponent<Animator>();
         Assert.True(On(box.bulbImageOFF) && !On(box.bulbImageON));
-        int r = Loads();
+        int loads = Loads();
         Engine.Run(25); // closed: polled every 30 s
-        Assert.Equal(r, Loads());
+        Assert.Equal(loads, Loads());
         AdSettings.failLoads = false;
-        m.ModalOpen(null, null);
+        modal.ModalOpen(null, null);
         Engine.Run(3.5f); // open: polled at once, then every 3 s
-        Assert.True(a.GetBool("watchVideoEnabled"));
+        Assert.True(animator.GetBool("watchVideoEnabled"));
         box.videoButton.onClick.Invoke();
         Engine.Frame();
-        Assert.Equal(1, P.PlayerTotalSupplyBoxes);
-        var v = gm.modalViewedVideo.modal;
-        Assert.True(v.isOpen && !a.GetBool("showButtonAnimation"));
+        Assert.Equal(1, Prefs.PlayerTotalSupplyBoxes);
+        GenericModal viewedVideoModal = gameManager.modalViewedVideo.modal;
+        Assert.True(viewedVideoModal.isOpen && !animator.GetBool("showButtonAnimation"));
         Engine.Run(0.6f);
         Assert.Equal("1", box.bubbleNotification.text);
         Assert.True(On(box.bulbImageON) && !On(box.bulbImageOFF));
-        m.DoModalCloseForced();
-        Assert.False(v.isOpen);
+        modal.DoModalCloseForced();
+        Assert.False(viewedVideoModal.isOpen);
         box.Initialize();
-        Assert.True(a.GetBool("showButtonAnimation") && a.GetBool("buttonPositionCenter"));
+        Assert.True(animator.GetBool("showButtonAnimation") && animator.GetBool("buttonPositionCenter"));
         box.gameObject.SendMessage("AnimationEventTC", "videoShowSound");
-        Assert.True(gm.audioManager.GetSound("windUI").source.isPlaying);
+        Assert.True(gameManager.audioManager.GetSound("windUI").source.isPlaying);
     }
 
     [Fact]
@@ -112,11 +124,11 @@ public class PlayModalTests
         Assert.Equal(new[] { false, true, false }, end.starsTexts.Select(On));
         Assert.Equal("2", end.chefAnimator.lastPlayedState);
         Assert.True(On(end.helpObject) && On(end.getHelpObject) && !On(end.useHelpObject));
-        var star = gm.audioManager.GetSound("star_unlock").source;
+        AudioSource star = gameManager.audioManager.GetSound("star_unlock").source;
         end.OnStarShow(3); Assert.False(star.isPlaying);
         end.OnStarShow(2); Assert.True(star.isPlaying);
         end.OnMobilePromoClick();
-        Assert.Equal(gm.config.urlStores, Engine.openedUrls.Last());
+        Assert.Equal(gameManager.config.urlStores, Engine.openedUrls.Last());
         end.OnMenuClick();
         Assert.Equal("TC6Game", SceneManager.GetActiveScene().name);
         Engine.Run(1);
@@ -139,7 +151,7 @@ public class PlayModalTests
         Assert.Equal(1, next); // replaced
         end.Close();
         Assert.Equal("idle", end.chefAnimator.lastPlayedState);
-        var old = play;
+        GamePlayManager old = play;
         end.OnReplayClick();
         Assert.True(end.pleaseWaitPanel.activeSelf);
         Engine.Frame();
@@ -151,23 +163,23 @@ public class PlayModalTests
     {
         Boot(2);
         end.OpenModal(0);
-        GenericModal m = end.GetComponent<GenericModal>(), s = gm.modalGetSupplyBox;
+        GenericModal modal = end.GetComponent<GenericModal>(), supplyBoxModal = gameManager.modalGetSupplyBox;
         end.OnBestiaryClick();
-        Assert.True(m.isInvisible && bestiary.isOpen);
-        P.playerNewAnimals = 2;
+        Assert.True(modal.isInvisible && bestiary.isOpen);
+        Prefs.playerNewAnimals = 2;
         bestiary.DoModalCloseForced();
-        Assert.True(!m.isInvisible && end.bestiaryBubble.activeSelf);
+        Assert.True(!modal.isInvisible && end.bestiaryBubble.activeSelf);
         end.OnGetHelpClick();
-        Assert.True(m.isInvisible && s.isOpen);
-        P.PlayerTotalSupplyBoxes = 1;
-        s.DoModalCloseForced();
-        Assert.True(!m.isInvisible && On(end.useHelpObject) && !On(end.getHelpObject));
+        Assert.True(modal.isInvisible && supplyBoxModal.isOpen);
+        Prefs.PlayerTotalSupplyBoxes = 1;
+        supplyBoxModal.DoModalCloseForced();
+        Assert.True(!modal.isInvisible && On(end.useHelpObject) && !On(end.getHelpObject));
         for (int boxes = 1; boxes >= 0; boxes--)
         {
             end.OnHelpClick();
             Engine.Frame();
-            Assert.False(gm.useHelpRequested);
-            Assert.Equal(0, P.PlayerTotalSupplyBoxes);
+            Assert.False(gameManager.useHelpRequested);
+            Assert.Equal(0, Prefs.PlayerTotalSupplyBoxes);
             Assert.Equal(boxes == 1, play.tutorialObject.pointer.activeSelf);
         }
     }
@@ -178,20 +190,20 @@ public class PlayModalTests
         Boot(1);
         int opened = 0, closed = 0;
         void Open() => cheat.OpenModal(() => opened++, () => closed++);
-        var pointer = play.tutorialObject.pointer;
-        GenericModal m = cheat.GetComponent<GenericModal>();
+        GameObject pointer = play.tutorialObject.pointer;
+        GenericModal modal = cheat.GetComponent<GenericModal>();
         pointer.SetActive(true);
         Open();
-        Assert.True(opened == 0 && !m.isOpen && pointer.activeSelf);
+        Assert.True(opened == 0 && !modal.isOpen && pointer.activeSelf);
         Assert.Contains("Warning: Not a debug build", Engine.log);
         Application.platform = RuntimePlatform.WindowsEditor;
         Open();
         Assert.Equal(1, opened);
         Application.platform = RuntimePlatform.Android; Debug.isDebugBuild = true;
         Open();
-        Assert.True(opened == 2 && m.isOpen && !pointer.activeSelf);
+        Assert.True(opened == 2 && modal.isOpen && !pointer.activeSelf);
         cheat.DoShowTutorial();
-        Assert.True(pointer.activeSelf && !m.isOpen && closed == 1);
+        Assert.True(pointer.activeSelf && !modal.isOpen && closed == 1);
         cheat.DoTraceTutorial();
         Assert.Contains(Engine.log, l => l.Contains("pointer shown True"));
         cheat.SetTargetFramerate(30); Assert.Equal(30, Application.targetFrameRate);
