@@ -7,44 +7,44 @@ using Modal = com.lantavik.travelchef.GenericModal;
 
 public class MenuTests
 {
-    static TravelChefGameManager GM => TravelChefGameManager.instance;
-    static TCPlayerPrefs Prefs => GM.GetPlayerPrefs();
-    static string Theme0 => GM.audioManager.GetThemePlayingInChannel(0)?.name;
-    static string Scene => GM.loaderManager.currentSceneName;
-    static GameObject C(GameObject p, string n) => Program.Child(p, n);
-    static T P<T>() where T : Component => new GameObject().AddComponent<T>();
+    static TravelChefGameManager gameManager => TravelChefGameManager.instance;
+    static TCPlayerPrefs Prefs => gameManager.GetPlayerPrefs();
+    static string ThemeInChannel0 => gameManager.audioManager.GetThemePlayingInChannel(0)?.name;
+    static string Scene => gameManager.loaderManager.currentSceneName;
+    static GameObject Child(GameObject parent, string name) => Program.Child(parent, name);
+    static T AddComponentOnNewObject<T>() where T : Component => new GameObject().AddComponent<T>();
 
     static Modal Modal(string name) => new GameObject(name).AddComponent<Modal>();
 
     static BottomBar Bar()
     {
-        GM.modalsManagerHandler = new GameObject("Modals").AddComponent<ModalsManagerHandler>();
-        GM.modalsManagerHandler.modals = new[] { Modal("bestiary"), Modal("achievements") };
-        GM.modalSettings = Modal("Settings");
-        GM.modalGetSupplyBox = Modal("GetSupplyBox");
-        var go = new GameObject("BottomBar");
-        go.AddComponent<Animator>();
-        var b = go.AddComponent<BottomBar>();
-        b.addButton = P<Button>();
-        b.starsInfo = C(go, "Stars");
-        b.unlockedStars = P<Text>();
-        b.playButtonBG = P<Image>();
-        b.supplyBoxModal = Modal("SupplyBox");
-        b.bubbleSupplyBoxes = P<Text>();
-        b.bestiaryBubble = C(go, "Bestiary");
-        b.bestiaryBubbleText = P<Text>();
-        b.achievementsBubble = C(go, "Achievements");
-        return b;
+        gameManager.modalsManagerHandler = new GameObject("Modals").AddComponent<ModalsManagerHandler>();
+        gameManager.modalsManagerHandler.modals = new[] { Modal("bestiary"), Modal("achievements") };
+        gameManager.modalSettings = Modal("Settings");
+        gameManager.modalGetSupplyBox = Modal("GetSupplyBox");
+        GameObject barObject = new GameObject("BottomBar");
+        barObject.AddComponent<Animator>();
+        BottomBar bar = barObject.AddComponent<BottomBar>();
+        bar.addButton = AddComponentOnNewObject<Button>();
+        bar.starsInfo = Child(barObject, "Stars");
+        bar.unlockedStars = AddComponentOnNewObject<Text>();
+        bar.playButtonBG = AddComponentOnNewObject<Image>();
+        bar.supplyBoxModal = Modal("SupplyBox");
+        bar.bubbleSupplyBoxes = AddComponentOnNewObject<Text>();
+        bar.bestiaryBubble = Child(barObject, "Bestiary");
+        bar.bestiaryBubbleText = AddComponentOnNewObject<Text>();
+        bar.achievementsBubble = Child(barObject, "Achievements");
+        return bar;
     }
 
     [Fact]
     public void IntroStepsScenesReplaysAndOpensTitle()
     {
-        var intro = Program.Start(RuntimePlatform.Android);
+        TCIntro intro = Program.Start(RuntimePlatform.Android);
         Engine.Frame();
-        var parent = intro.GetComponent<Animator>();
-        var scenes = intro.introAnimators;
-        Assert.Equal("introMusic", Theme0);
+        Animator parent = intro.GetComponent<Animator>();
+        Animator[] scenes = intro.introAnimators;
+        Assert.Equal("introMusic", ThemeInChannel0);
         Assert.Equal("Start", parent.lastPlayedState);
         Assert.All(scenes, a => Assert.Equal("Idle", a.lastPlayedState));
         Assert.True(parent.GetBool("showNext"));
@@ -70,13 +70,13 @@ public class MenuTests
     public void TitleStoresAndPlay()
     {
         Program.Start(RuntimePlatform.Android);
-        GM.loaderManager.OpenScene("TC4Play");
+        gameManager.loaderManager.OpenScene("TC4Play");
         Engine.Frame();
-        var title = Object.FindObjectsOfType<TCPlayScene>()[0];
+        TCPlayScene title = Object.FindObjectsOfType<TCPlayScene>()[0];
         Assert.False(title.buttonAppStore.activeSelf || title.buttonGooglePlay.activeSelf);
         title.OnAppStoreClick();
         title.OnGooglePlayClick();
-        Assert.Equal(new[] { GM.config.urlAppStore, GM.config.urlGooglePlay }, Engine.openedUrls);
+        Assert.Equal(new[] { gameManager.config.urlAppStore, gameManager.config.urlGooglePlay }, Engine.openedUrls);
         title.OnPlayClick();
         Assert.Equal("TC5World", Scene);
     }
@@ -87,9 +87,9 @@ public class MenuTests
         Program.Start(RuntimePlatform.Android);
         Engine.Frame();
         Prefs.PlayerTotalSupplyBoxes = 2;
-        Prefs.SetLevelStars(GM.config.worlds[0].worldLevels[0], 3);
-        var bar = Bar();
-        var anim = bar.GetComponent<Animator>();
+        Prefs.SetLevelStars(gameManager.config.worlds[0].worldLevels[0], 3);
+        BottomBar bar = Bar();
+        Animator animator = bar.GetComponent<Animator>();
         Engine.Frame(0.1f);
         Assert.Equal("2", bar.bubbleSupplyBoxes.text);
         Assert.Equal("3", bar.unlockedStars.text);
@@ -105,18 +105,19 @@ public class MenuTests
         bar.OnBestiarioClick();
         bar.OnSettingsClick();
         bar.addButton.onClick.Invoke();
-        Assert.True(GM.modalsManagerHandler.modals[0].isOpen && GM.modalSettings.isOpen && GM.modalGetSupplyBox.isOpen);
+        Assert.True(gameManager.modalsManagerHandler.modals[0].isOpen && gameManager.modalSettings.isOpen
+            && gameManager.modalGetSupplyBox.isOpen);
         Assert.False(bar.supplyBoxModal.isOpen);
 
-        Assert.True(anim.GetBool("supplyBoxAvailable"));
+        Assert.True(animator.GetBool("supplyBoxAvailable"));
         bar.EnableSupplyBox(false, 2);
-        Assert.Equal(2, anim.GetInteger("consecutiveLostGames"));
-        Assert.False(anim.GetBool("supplyBoxEnabled") || anim.GetBool("supplyBoxAvailable"));
+        Assert.Equal(2, animator.GetInteger("consecutiveLostGames"));
+        Assert.False(animator.GetBool("supplyBoxEnabled") || animator.GetBool("supplyBoxAvailable"));
         Engine.Run(11f);
-        Assert.False(anim.GetBool("supplyBoxAvailable"));
+        Assert.False(animator.GetBool("supplyBoxAvailable"));
         bar.EnableSupplyBox(true);
         Engine.Run(1.1f);
-        Assert.True(anim.GetBool("supplyBoxAvailable"));
+        Assert.True(animator.GetBool("supplyBoxAvailable"));
 
         bar.SetWorldColor(Color.black);
         Assert.Equal(Color.black, bar.playButtonBG.color);
@@ -135,12 +136,13 @@ public class MenuTests
         Program.Start(RuntimePlatform.Android);
         AudienceNetwork.AdSettings.failLoads = true;
         new GameObject("GamePlay").AddComponent<GamePlayManager>();
-        var bar = Bar();
-        var anim = bar.GetComponent<Animator>();
+        BottomBar bar = Bar();
+        Animator animator = bar.GetComponent<Animator>();
         Engine.Frame();
-        Assert.True(anim.GetBool("inPlayScene") && !bar.starsInfo.activeSelf);
+        Assert.True(animator.GetBool("inPlayScene") && !bar.starsInfo.activeSelf);
 
-        var modals = new[] { GM.modalsManagerHandler.modals[1], GM.modalSettings, bar.supplyBoxModal };
+        com.lantavik.ui.GenericModal[] modals =
+            new[] { gameManager.modalsManagerHandler.modals[1], gameManager.modalSettings, bar.supplyBoxModal };
         System.Action[] clicks = { bar.OnAchievementsClick, bar.OnSettingsClick, bar.addButton.onClick.Invoke };
         for (int i = 0; i < 3; i++)
         {
@@ -151,70 +153,71 @@ public class MenuTests
         }
         bar.supplyBoxModal = null;
         bar.addButton.onClick.Invoke();
-        Assert.True(!GM.modalGetSupplyBox.isOpen && Time.timeScale == 1);
+        Assert.True(!gameManager.modalGetSupplyBox.isOpen && Time.timeScale == 1);
 
         Engine.Run(5f);
-        Assert.False(anim.GetBool("supplyBoxAvailable"));
+        Assert.False(animator.GetBool("supplyBoxAvailable"));
     }
 
     static TCSettingsModal Settings()
     {
-        GM.modalSettings = Modal("Settings");
-        var go = GM.modalSettings.gameObject;
-        var s = go.AddComponent<TCSettingsModal>();
-        s.musicToggle = P<GenericToggle>();
-        s.soundsToggle = P<GenericToggle>();
-        s.vibrationToggle = P<GenericToggle>();
-        s.vibrationGO = C(go, "Vibration");
-        s.vibrationGO.SetActive(false);
-        return s;
+        gameManager.modalSettings = Modal("Settings");
+        GameObject modalObject = gameManager.modalSettings.gameObject;
+        TCSettingsModal settings = modalObject.AddComponent<TCSettingsModal>();
+        settings.musicToggle = AddComponentOnNewObject<GenericToggle>();
+        settings.soundsToggle = AddComponentOnNewObject<GenericToggle>();
+        settings.vibrationToggle = AddComponentOnNewObject<GenericToggle>();
+        settings.vibrationGO = Child(modalObject, "Vibration");
+        settings.vibrationGO.SetActive(false);
+        return settings;
     }
 
     [Fact]
     public void SettingsShowAndSwitch()
     {
         Program.Start(RuntimePlatform.Android);
-        var s = Settings();
+        TCSettingsModal settings = Settings();
         Prefs.soundsSetting = false;
         Engine.Frame();
-        GM.modalSettings.ModalOpen(null, null);
-        Assert.True(s.vibrationGO.activeSelf && s.musicToggle.isOn && s.vibrationToggle.isOn && !s.soundsToggle.isOn);
+        gameManager.modalSettings.ModalOpen(null, null);
+        Assert.True(settings.vibrationGO.activeSelf && settings.musicToggle.isOn
+            && settings.vibrationToggle.isOn && !settings.soundsToggle.isOn);
 
-        s.musicToggle.DoSwitchOff();
+        settings.musicToggle.DoSwitchOff();
         Engine.Run(2.5f);
-        Assert.Null(Theme0);
-        s.musicToggle.DoSwitchOn();
-        Assert.Equal("introMusic", Theme0);
-        s.soundsToggle.DoSwitchOn();
-        s.vibrationToggle.DoSwitchOff();
+        Assert.Null(ThemeInChannel0);
+        settings.musicToggle.DoSwitchOn();
+        Assert.Equal("introMusic", ThemeInChannel0);
+        settings.soundsToggle.DoSwitchOn();
+        settings.vibrationToggle.DoSwitchOff();
         Assert.True(Prefs.soundsSetting && !Prefs.vibrationSetting);
-        s.soundsToggle.DoSwitchOff();
-        s.vibrationToggle.DoSwitchOn();
+        settings.soundsToggle.DoSwitchOff();
+        settings.vibrationToggle.DoSwitchOn();
         Assert.True(!Prefs.soundsSetting && Prefs.vibrationSetting);
 
-        s.musicToggle.DoSwitchOff();
-        GM.loaderManager.OpenScene("TC5World");
-        s = Settings();
+        settings.musicToggle.DoSwitchOff();
+        gameManager.loaderManager.OpenScene("TC5World");
+        settings = Settings();
         Engine.Run(2.5f);
-        GM.modalSettings.ModalOpen(null, null);
-        Assert.False(s.musicToggle.isOn);
-        s.musicToggle.DoSwitchOn();
-        Assert.Equal("jungleMusic", Theme0);
+        gameManager.modalSettings.ModalOpen(null, null);
+        Assert.False(settings.musicToggle.isOn);
+        settings.musicToggle.DoSwitchOn();
+        Assert.Equal("jungleMusic", ThemeInChannel0);
     }
 
     [Fact]
     public void SpinnerPicksSpriteAndStaysUpright()
     {
         Program.Start(RuntimePlatform.Android);
-        var loader = new GameObject("Loader");
+        GameObject loader = new GameObject("Loader");
         Sprite[] sprites = { new Sprite(), new Sprite() };
-        var kept = new Sprite();
-        var icons = new TCLoaderSpinnerIcon[2];
+        Sprite kept = new Sprite();
+        TCLoaderSpinnerIcon[] icons = new TCLoaderSpinnerIcon[2];
         for (int i = 0; i < 2; i++)
         {
-            var go = C(loader, "Icon");
-            go.AddComponent<Image>().sprite = kept;
-            icons[i] = go.AddComponent<TCLoaderSpinnerIcon>();
+            GameObject iconObject = Child(loader, "Icon");
+            iconObject.AddComponent<Image>().sprite = kept;
+            icons[i] = iconObject.AddComponent<TCLoaderSpinnerIcon>();
             icons[i].availableSprites = i == 0 ? sprites : new Sprite[0];
         }
         icons[0].transform.rotation = new Quaternion(0, 0, 0.7f, 0.7f);
