@@ -11,16 +11,16 @@ public class WorldTests
     {
         Program.Start(RuntimePlatform.Android);
         Engine.Run(0.5f);
-        TravelChefGameManager gm = TravelChefGameManager.instance;
-        gm.config.worlds = required.Select((r, i) => Program.World(i + 1, r, 3)).ToArray();
-        gm.GetPlayerPrefs().currentWorldIdx = saved;
+        TravelChefGameManager gameManager = TravelChefGameManager.instance;
+        gameManager.config.worlds = required.Select((r, i) => Program.World(i + 1, r, 3)).ToArray();
+        gameManager.GetPlayerPrefs().currentWorldIdx = saved;
         SceneManager.LoadScene("TC5World");
-        WorldSelectionManager m = Object.FindObjectsOfType<WorldSelectionManager>()[0];
+        WorldSelectionManager worldSelectionManager = Object.FindObjectsOfType<WorldSelectionManager>()[0];
         for (int i = 0; i < required.Length; i++)
-            m.worldsSelectionFG[i].animalSound = new[] { "button", "star_unlock", "windUI" }[i];
+            worldSelectionManager.worldsSelectionFG[i].animalSound = new[] { "button", "star_unlock", "windUI" }[i];
         Engine.Frame();
         Engine.Frame();
-        return m;
+        return worldSelectionManager;
     }
 
     static bool Played(string sound) => TravelChefGameManager.instance.audioManager.GetSound(sound).source.isPlaying;
@@ -29,122 +29,126 @@ public class WorldTests
     [Fact]
     public void StartGoesToSavedWorldInstantlyWithJungleMusic()
     {
-        WorldSelectionManager m = Open(2, 0, 0, 0);
-        Assert.Equal(2, m.currentWorldIdx);
-        Assert.Same(m.worldsSelectionFG[2], m.currentWorld);
-        Assert.Equal(-2160f, m.worldsContentRect.localPosition.x);
-        Assert.Equal(m.currentWorld.worldConfig.selectionBGColor, m.worldSelectionBG.background.color);
-        Animator a0 = m.worldsSelectionFG[0].GetComponent<Animator>(), a2 = m.currentWorld.GetComponent<Animator>();
-        Assert.Equal("WorldFocus", a2.lastPlayedState);
-        Assert.Equal("WorldBlur", a0.lastPlayedState);
-        Assert.True(a0.GetBool("canGoNext") && !a0.GetBool("canGoPrev") && a2.GetBool("canGoPrev") && !a2.GetBool("canGoNext"));
+        WorldSelectionManager worldSelectionManager = Open(2, 0, 0, 0);
+        Assert.Equal(2, worldSelectionManager.currentWorldIdx);
+        Assert.Same(worldSelectionManager.worldsSelectionFG[2], worldSelectionManager.currentWorld);
+        Assert.Equal(-2160f, worldSelectionManager.worldsContentRect.localPosition.x);
+        Assert.Equal(worldSelectionManager.currentWorld.worldConfig.selectionBGColor, worldSelectionManager.worldSelectionBG.background.color);
+        Animator firstWorldAnimator = worldSelectionManager.worldsSelectionFG[0].GetComponent<Animator>(),
+            currentWorldAnimator = worldSelectionManager.currentWorld.GetComponent<Animator>();
+        Assert.Equal("WorldFocus", currentWorldAnimator.lastPlayedState);
+        Assert.Equal("WorldBlur", firstWorldAnimator.lastPlayedState);
+        Assert.True(firstWorldAnimator.GetBool("canGoNext") && !firstWorldAnimator.GetBool("canGoPrev")
+            && currentWorldAnimator.GetBool("canGoPrev") && !currentWorldAnimator.GetBool("canGoNext"));
         Engine.Run(2.5f);
         Assert.Equal("jungleMusic", TravelChefGameManager.instance.audioManager.GetThemePlayingInChannel(0).name);
 
-        m = Open(3, 0, 0, 0);
-        Assert.Equal(0, m.currentWorldIdx);
-        Assert.Equal(0f, m.worldsContentRect.localPosition.x);
+        worldSelectionManager = Open(3, 0, 0, 0);
+        Assert.Equal(0, worldSelectionManager.currentWorldIdx);
+        Assert.Equal(0f, worldSelectionManager.worldsContentRect.localPosition.x);
     }
 
     [Fact]
     public void WorldShowsStarsAndLockRules()
     {
-        WorldSelectionManager m = Open(0, 0, 3, 6);
-        WorldSelectionFG w = m.worldsSelectionFG[1];
-        WorldScriptableObject c = w.worldConfig;
-        Prefs.SetLevelStars(c.worldLevels[0], 2);
-        Prefs.SetLevelStars(m.worldsSelectionFG[0].worldConfig.worldLevels[0], 1);
-        c.selectionFontColor = new Color(1, 0, 0);
-        c.selectionFlagImage = new Sprite();
-        c.selectionLockedImage = new Sprite();
-        w.UpdateUI();
-        Assert.Equal("2/9", w.unlockedStarsText.text);
-        Assert.Equal("3", w.requiredStarsText.text);
-        Assert.Equal("2", w.worldNumberText.text);
-        Assert.Equal(c.selectionFontColor, w.worldNumberText.color);
-        Assert.Equal(c.selectionBGColor, w.worldStarsBG.color);
-        Assert.Same(c.selectionFlagImage, w.worldFlagImage.sprite);
-        Assert.Same(c.selectionLockedImage, w.worldSelectionLockedImage.sprite);
+        WorldSelectionManager worldSelectionManager = Open(0, 0, 3, 6);
+        WorldSelectionFG world = worldSelectionManager.worldsSelectionFG[1];
+        WorldScriptableObject worldConfig = world.worldConfig;
+        Prefs.SetLevelStars(worldConfig.worldLevels[0], 2);
+        Prefs.SetLevelStars(worldSelectionManager.worldsSelectionFG[0].worldConfig.worldLevels[0], 1);
+        worldConfig.selectionFontColor = new Color(1, 0, 0);
+        worldConfig.selectionFlagImage = new Sprite();
+        worldConfig.selectionLockedImage = new Sprite();
+        world.UpdateUI();
+        Assert.Equal("2/9", world.unlockedStarsText.text);
+        Assert.Equal("3", world.requiredStarsText.text);
+        Assert.Equal("2", world.worldNumberText.text);
+        Assert.Equal(worldConfig.selectionFontColor, world.worldNumberText.color);
+        Assert.Equal(worldConfig.selectionBGColor, world.worldStarsBG.color);
+        Assert.Same(worldConfig.selectionFlagImage, world.worldFlagImage.sprite);
+        Assert.Same(worldConfig.selectionLockedImage, world.worldSelectionLockedImage.sprite);
 
-        Assert.False(w.IsLocked());
-        Assert.True(m.worldsSelectionFG[2].IsLocked());
-        w.forceLocked = true;
-        Assert.True(w.IsLocked());
-        w.forceUnlocked = true;
-        Assert.False(w.IsLocked());
-        w.forceLocked = w.forceUnlocked = false;
-        c.isAvailable = false;
-        Assert.True(w.IsLocked());
-        w.forceUnlocked = true;
-        Assert.False(w.IsLocked());
+        Assert.False(world.IsLocked());
+        Assert.True(worldSelectionManager.worldsSelectionFG[2].IsLocked());
+        world.forceLocked = true;
+        Assert.True(world.IsLocked());
+        world.forceUnlocked = true;
+        Assert.False(world.IsLocked());
+        world.forceLocked = world.forceUnlocked = false;
+        worldConfig.isAvailable = false;
+        Assert.True(world.IsLocked());
+        world.forceUnlocked = true;
+        Assert.False(world.IsLocked());
     }
 
     [Fact]
     public void GoNextAndPrevMoveOneWorldWithinEnds()
     {
-        WorldSelectionManager m = Open(0, 0, 3, 0);
-        m.worldsSelectionFG[0].GoNext();
-        Assert.Equal(1, m.currentWorldIdx);
-        Assert.Equal(-1080f, m.worldsContentRect.localPosition.x);
-        Assert.Equal(m.currentWorld.worldConfig.selectionBGColor, m.worldSelectionBG.background.color);
+        WorldSelectionManager worldSelectionManager = Open(0, 0, 3, 0);
+        worldSelectionManager.worldsSelectionFG[0].GoNext();
+        Assert.Equal(1, worldSelectionManager.currentWorldIdx);
+        Assert.Equal(-1080f, worldSelectionManager.worldsContentRect.localPosition.x);
+        Assert.Equal(worldSelectionManager.currentWorld.worldConfig.selectionBGColor, worldSelectionManager.worldSelectionBG.background.color);
         Assert.Equal(1, Prefs.currentWorldIdx);
         Assert.False(Played("star_unlock"));
-        m.currentWorld.GoNext();
-        m.currentWorld.GoNext();
-        Assert.Equal(2, m.currentWorldIdx);
-        Assert.Equal(-2160f, m.worldsContentRect.localPosition.x);
+        worldSelectionManager.currentWorld.GoNext();
+        worldSelectionManager.currentWorld.GoNext();
+        Assert.Equal(2, worldSelectionManager.currentWorldIdx);
+        Assert.Equal(-2160f, worldSelectionManager.worldsContentRect.localPosition.x);
         Assert.True(Played("windUI"));
-        m.OpenWorld();
-        m.currentWorld.GoPrev();
-        Assert.Equal(2, m.currentWorldIdx);
-        m.CloseWorld();
-        m.currentWorld.GoPrev();
-        m.currentWorld.GoPrev();
-        m.currentWorld.GoPrev();
-        Assert.Equal(0, m.currentWorldIdx);
-        Assert.Equal(0f, m.worldsContentRect.localPosition.x);
+        worldSelectionManager.OpenWorld();
+        worldSelectionManager.currentWorld.GoPrev();
+        Assert.Equal(2, worldSelectionManager.currentWorldIdx);
+        worldSelectionManager.CloseWorld();
+        worldSelectionManager.currentWorld.GoPrev();
+        worldSelectionManager.currentWorld.GoPrev();
+        worldSelectionManager.currentWorld.GoPrev();
+        Assert.Equal(0, worldSelectionManager.currentWorldIdx);
+        Assert.Equal(0f, worldSelectionManager.worldsContentRect.localPosition.x);
         Assert.Equal(0, Prefs.currentWorldIdx);
-        m.OpenWorld();
-        m.GoNext();
-        Assert.Equal(0, m.currentWorldIdx);
+        worldSelectionManager.OpenWorld();
+        worldSelectionManager.GoNext();
+        Assert.Equal(0, worldSelectionManager.currentWorldIdx);
     }
 
     [Fact]
     public void OpenWorldListsLevelsAndCloseWorldRestores()
     {
-        WorldSelectionManager m = Open(0, 0, 3);
-        Animator a = m.GetComponent<Animator>();
-        WorldSelectionBG bg = m.worldSelectionBG;
-        WorldSelectionFG w1 = m.worldsSelectionFG[1];
-        w1.worldConfig.worldLevels = w1.worldConfig.worldLevels.Take(1).ToArray();
-        w1.forceUnlocked = true;
-        w1.OpenWorld(); // not focused
-        w1.forceUnlocked = false;
-        m.currentWorld.OpenWorld();
-        Assert.True(Played("planeGo") && m.currentWorld.isOpen && a.GetBool("showLevelsScreen") && !a.GetBool("showLevelsScreenFast"));
-        Assert.False(w1.isOpen || bg.plane.activeSelf || bg.backButton.activeSelf);
-        Assert.Equal(new[] { "1", "2", "3" }, m.worldLevelItems.Select(i => i.levelNumberText.text));
-        Assert.Equal("0/9", m.worldStarsUnlocked.text);
+        WorldSelectionManager worldSelectionManager = Open(0, 0, 3);
+        Animator animator = worldSelectionManager.GetComponent<Animator>();
+        WorldSelectionBG worldSelectionBG = worldSelectionManager.worldSelectionBG;
+        WorldSelectionFG secondWorld = worldSelectionManager.worldsSelectionFG[1];
+        secondWorld.worldConfig.worldLevels = secondWorld.worldConfig.worldLevels.Take(1).ToArray();
+        secondWorld.forceUnlocked = true;
+        secondWorld.OpenWorld(); // not focused
+        secondWorld.forceUnlocked = false;
+        worldSelectionManager.currentWorld.OpenWorld();
+        Assert.True(Played("planeGo") && worldSelectionManager.currentWorld.isOpen
+            && animator.GetBool("showLevelsScreen") && !animator.GetBool("showLevelsScreenFast"));
+        Assert.False(secondWorld.isOpen || worldSelectionBG.plane.activeSelf || worldSelectionBG.backButton.activeSelf);
+        Assert.Equal(new[] { "1", "2", "3" }, worldSelectionManager.worldLevelItems.Select(i => i.levelNumberText.text));
+        Assert.Equal("0/9", worldSelectionManager.worldStarsUnlocked.text);
         Time.timeScale = 0;
-        m.CloseWorld();
-        Assert.True(bg.plane.activeSelf && bg.backButton.activeSelf && !m.currentWorld.isOpen && !a.GetBool("showLevelsScreen"));
+        worldSelectionManager.CloseWorld();
+        Assert.True(worldSelectionBG.plane.activeSelf && worldSelectionBG.backButton.activeSelf
+            && !worldSelectionManager.currentWorld.isOpen && !animator.GetBool("showLevelsScreen"));
         Assert.Equal(1f, Time.timeScale);
-        m.currentWorld.OpenWorldFast();
-        Assert.True(a.GetBool("showLevelsScreenFast") && !a.GetBool("showLevelsScreen") && !bg.plane.activeSelf);
-        m.CloseWorld();
+        worldSelectionManager.currentWorld.OpenWorldFast();
+        Assert.True(animator.GetBool("showLevelsScreenFast") && !animator.GetBool("showLevelsScreen") && !worldSelectionBG.plane.activeSelf);
+        worldSelectionManager.CloseWorld();
 
         // locked (one level: the other items untouched): not opened, logged
-        m.GoNext();
-        Assert.Same(w1.worldConfig.worldLevels[0], m.worldLevelItems[0].level);
-        Assert.Equal(new[] { "1", "2", "3" }, m.worldLevelItems.Select(i => i.levelNumberText.text));
-        w1.OpenWorld();
-        m.OpenWorldFast();
-        Assert.False(w1.isOpen || a.GetBool("showLevelsScreen") || a.GetBool("showLevelsScreenFast"));
+        worldSelectionManager.GoNext();
+        Assert.Same(secondWorld.worldConfig.worldLevels[0], worldSelectionManager.worldLevelItems[0].level);
+        Assert.Equal(new[] { "1", "2", "3" }, worldSelectionManager.worldLevelItems.Select(i => i.levelNumberText.text));
+        secondWorld.OpenWorld();
+        worldSelectionManager.OpenWorldFast();
+        Assert.False(secondWorld.isOpen || animator.GetBool("showLevelsScreen") || animator.GetBool("showLevelsScreenFast"));
         Assert.Equal(2, Engine.log.Count(l => l == "Log: World not available World2"));
         // no levels: all items off
-        w1.worldConfig.worldLevels = new WorldLevelScriptableObject[0];
-        m.SetWorldLevels();
-        Assert.DoesNotContain(m.worldLevelItems, i => i.gameObject.activeSelf);
+        secondWorld.worldConfig.worldLevels = new WorldLevelScriptableObject[0];
+        worldSelectionManager.SetWorldLevels();
+        Assert.DoesNotContain(worldSelectionManager.worldLevelItems, i => i.gameObject.activeSelf);
 
         // coming back from a level opens the saved world fast
         TravelChefGameManager.instance.autoOpenWorld = true;
@@ -152,40 +156,40 @@ public class WorldTests
         SceneManager.LoadScene("TC5World");
         Engine.Frame();
         Engine.Frame();
-        m = Object.FindObjectsOfType<WorldSelectionManager>()[0];
-        Assert.True(m.currentWorld.isOpen && m.GetComponent<Animator>().GetBool("showLevelsScreenFast"));
+        worldSelectionManager = Object.FindObjectsOfType<WorldSelectionManager>()[0];
+        Assert.True(worldSelectionManager.currentWorld.isOpen && worldSelectionManager.GetComponent<Animator>().GetBool("showLevelsScreenFast"));
         Assert.False(TravelChefGameManager.instance.autoOpenWorld);
     }
 
     [Fact]
     public void Cheat1LevelStarsNextLevelAndUnlocksWorld()
     {
-        WorldSelectionManager m = Open(0, 0, 3, 6);
-        m.GoNext();
-        m.GoNext();
-        m.GoPrev();
-        m.GoPrev();
-        m.currentWorld.OpenWorld();
-        m.DoCheat1Level();
-        Assert.Equal("3/9", m.currentWorld.unlockedStarsText.text);
-        Assert.Equal("3/9", m.worldStarsUnlocked.text);
-        Assert.False(m.worldsSelectionFG[1].IsLocked());
-        Assert.True(m.worldsSelectionFG[2].IsLocked());
-        m.DoCheat1Level();
-        m.DoCheat1Level();
-        WorldLevelScriptableObject[] levels = m.currentWorld.worldConfig.worldLevels;
+        WorldSelectionManager worldSelectionManager = Open(0, 0, 3, 6);
+        worldSelectionManager.GoNext();
+        worldSelectionManager.GoNext();
+        worldSelectionManager.GoPrev();
+        worldSelectionManager.GoPrev();
+        worldSelectionManager.currentWorld.OpenWorld();
+        worldSelectionManager.DoCheat1Level();
+        Assert.Equal("3/9", worldSelectionManager.currentWorld.unlockedStarsText.text);
+        Assert.Equal("3/9", worldSelectionManager.worldStarsUnlocked.text);
+        Assert.False(worldSelectionManager.worldsSelectionFG[1].IsLocked());
+        Assert.True(worldSelectionManager.worldsSelectionFG[2].IsLocked());
+        worldSelectionManager.DoCheat1Level();
+        worldSelectionManager.DoCheat1Level();
+        WorldLevelScriptableObject[] levels = worldSelectionManager.currentWorld.worldConfig.worldLevels;
         Assert.Equal(new[] { 3, 3, 3 }, levels.Select(Prefs.GetLevelStars));
-        Assert.False(m.worldsSelectionFG[2].IsLocked());
-        m.DoCheat1Level();
+        Assert.False(worldSelectionManager.worldsSelectionFG[2].IsLocked());
+        worldSelectionManager.DoCheat1Level();
         Assert.Equal(9, Prefs.playerTotalStars);
-        Assert.Equal("9/9", m.worldStarsUnlocked.text);
+        Assert.Equal("9/9", worldSelectionManager.worldStarsUnlocked.text);
     }
 
     [Fact]
     public void GetFullGameOpensStores()
     {
-        WorldSelectionManager m = Open(0, 0);
-        m.currentWorld.OnGetFullGameClick();
+        WorldSelectionManager worldSelectionManager = Open(0, 0);
+        worldSelectionManager.currentWorld.OnGetFullGameClick();
         Assert.Equal(new[] { "https://example.com/stores" }, Engine.openedUrls);
     }
 }
