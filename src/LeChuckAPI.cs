@@ -174,8 +174,11 @@ public class LeChuckAPI : MonoBehaviour {
 					"" +
 					"var LeChuckRegex = new RegExp('[\\\\?&]' + 'mp_api_js_url' + '=([^&#]*)');" +
 					"var LeChuckResults = LeChuckRegex.exec(location.search);" +
-					"if (LeChuckResults != null) " +
-					"LeChuckUnityScript.src=decodeURIComponent(LeChuckResults[1].replace(/\\+/g, ' ')).split('latest.js').join('unity/loader.js');" +
+					"if (LeChuckResults != null) {" +
+					"var LeChuckOverrideSrc=decodeURIComponent(LeChuckResults[1].replace(/\\+/g, ' ')).split('latest.js').join('unity/loader.js');" +
+					// Only a script on the loader's own origin may replace it.
+					"if (LeChuckOverrideSrc.indexOf('" + new Uri(unityAPILoaderUrl).GetLeftPart(UriPartial.Authority) + "/') == 0) LeChuckUnityScript.src=LeChuckOverrideSrc;" +
+					"}" +
 					"" +
 					"if (typeof console!='undefined') console.log('Loading LeChuckAPI from:'+LeChuckUnityScript.src);" +
 					"" +
@@ -294,7 +297,7 @@ public class LeChuckAPI : MonoBehaviour {
 				log ("call(" + apiCall.method + ") called");
 			}
 
-			if (apiReady || !allowApiNotReady) {
+			if (apiReady || allowApiNotReady) {
 
 				if (!simulationMode) {
 
@@ -385,9 +388,7 @@ public class LeChuckAPI : MonoBehaviour {
 				(string payload) => 
 				{
 
-					if (!isSimulationMode()) {
-						callback ();
-					}
+					callback ();
 
 					return false;
 				}
@@ -428,7 +429,7 @@ public class LeChuckAPI : MonoBehaviour {
 			);
 
 			// Call API method
-			return call (apiCall, "{\"apiId\":0,\"apiVersion\":\"0.0.8\",\"site\":\"http://www.minijuegos.com/\",\"locale\":\"en_US\",\"lang\":\"en\",\"isMobile\":false,\"isInternal\":false,\"isExternal\":true}");
+			return call (apiCall, "{\"apiId\":0,\"apiVersion\":\"0.0.8\",\"site\":\"http://www.minijuegos.com/\",\"locale\":\"en_US\",\"lang\":\"en\",\"isMobile\":false,\"isInternal\":false,\"isExternal\":true}", true);
 		}
 
 		public User getCurrentUser() {
@@ -462,9 +463,9 @@ public class LeChuckAPI : MonoBehaviour {
 
 			// Call API method
 			if (useSimulationSuccessResponse) {
-				return call (apiCall, "{\"success\":true,\"errorType\":null,\"errorMessage\":null,\"id\":\"2\",\"uid\":\"demo_user\",\"level\":35,\"avatar\":\"https://www.minijuegosgratis.com/users/avatars/2/2/96x96.jpg\",\"avatarBig\":\"https://www.minijuegosgratis.com/users/avatars/2/2/256x256.jpg\",\"avatarMini\":\"https://www.minijuegosgratis.com/users/avatars/2/2/32x32.jpg\",\"avatarBody\":\"https://www.minijuegosgratis.com/users/avatars/2/2/160x220.png\",\"avatarAlpha\":\"https://www.minijuegosgratis.com/users/avatars/2/2/96x96.png\",\"profile\":\"http://www.minijuegos.com/perfil/demo_user\",\"isGuest\":false,\"token\":\"USER_TOKEN_PLACEHOLDER\"}");
+				return call (apiCall, "{\"success\":true,\"errorType\":null,\"errorMessage\":null,\"id\":\"2\",\"uid\":\"demo_user\",\"level\":35,\"avatar\":\"https://www.minijuegosgratis.com/users/avatars/2/2/96x96.jpg\",\"avatarBig\":\"https://www.minijuegosgratis.com/users/avatars/2/2/256x256.jpg\",\"avatarMini\":\"https://www.minijuegosgratis.com/users/avatars/2/2/32x32.jpg\",\"avatarBody\":\"https://www.minijuegosgratis.com/users/avatars/2/2/160x220.png\",\"avatarAlpha\":\"https://www.minijuegosgratis.com/users/avatars/2/2/96x96.png\",\"profile\":\"http://www.minijuegos.com/perfil/demo_user\",\"isGuest\":false,\"token\":\"USER_TOKEN_PLACEHOLDER\"}", true);
 			} else {
-				return call (apiCall, "{\"success\":true,\"errorType\":null,\"errorMessage\":null,\"id\":null,\"uid\":null,\"level\":0,\"avatar\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_96x96.jpg\",\"avatarBig\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_256x256.jpg\",\"avatarMini\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_32x32.jpg\",\"avatarBody\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/body_160x220.png\",\"avatarAlpha\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_96x96.png\",\"profile\":null,\"isGuest\":true,\"token\":null}");
+				return call (apiCall, "{\"success\":true,\"errorType\":null,\"errorMessage\":null,\"id\":null,\"uid\":null,\"level\":0,\"avatar\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_96x96.jpg\",\"avatarBig\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_256x256.jpg\",\"avatarMini\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_32x32.jpg\",\"avatarBody\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/body_160x220.png\",\"avatarAlpha\":\"https://www.minijuegosgratis.com/users/avatars/default_boy/head_96x96.png\",\"profile\":null,\"isGuest\":true,\"token\":null}", true);
 			}
 
 		}
@@ -1341,7 +1342,7 @@ public class LeChuckAPI : MonoBehaviour {
 			public string avatarBody;
 			public string avatarAlpha;
 			public string profile;
-			public int timestamp;
+			public long timestamp;
 			public bool isInstalled;
 		}
 

@@ -29,6 +29,9 @@ public class AdsTests
         foreach (RuntimePlatform platform in new[] { RuntimePlatform.Android, RuntimePlatform.IPhonePlayer })
         {
             AdsManager ads = Boot(platform);
+            string placementSuffix = platform == RuntimePlatform.IPhonePlayer ? "_IOS" : "_ANDROID";
+            Assert.Contains("Log: Audience Network stand-in: loading YOUR_REWARDED_VIDEO_PLACEMENT_ID" + placementSuffix, Log());
+            Assert.Contains("Log: Audience Network stand-in: loading YOUR_INTERSTITIAL_PLACEMENT_ID" + placementSuffix, Log());
             Assert.True(FB.IsInitialized);
             Assert.True(ads.IsRewardedVideoAvailable());
             Assert.True(ads.IsInterstitialAdLoaded());

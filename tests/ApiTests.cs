@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using com.lantavik.gamemgmt;
@@ -20,6 +21,18 @@ public class ApiTests
     // Answers the last ExternalCall of a method as the page would.
     static void Answer(string method, string payload) =>
         PageMessage(Engine.externalCalls.Last(c => c.Key == "LeChuckAPI.unity." + method).Value[0] + "~|#|~" + payload);
+
+    // Runs the page script that loads the API, on a page with the given query, and gives the address
+    // of the script it appends.
+    static string LoadedScriptSource(string query)
+    {
+        Jint.Engine page = new Jint.Engine();
+        page.SetValue("query", query);
+        page.Execute("var appended; var location = { search: query }; var document = { createElement: function () { return {}; }, "
+            + "body: { appendChild: function (element) { appended = element; } } };");
+        page.Execute(Engine.externalEvals.Single());
+        return page.Evaluate("appended.src").ToString();
+    }
 
     [Fact]
     public void SimulationModeBecomesReadyOneSecondAfterStart()
@@ -49,7 +62,7 @@ public class ApiTests
     public void SimulatedCallsAnswerWithParsedResponses()
     {
         Api api = Boot();
-        Assert.Equal(Response.Acknowledged, api.login());
+        Assert.Equal(Response.ApiNotReady, api.login());
         Engine.Run(1.2f);
         int calls = 0; // every callback is answered at once
         api.putStat(r => { calls++; Assert.Equal((true, 42, "score"), (r.success, r.value, r.uid)); }, "score", 42);
@@ -61,7 +74,12 @@ public class ApiTests
         api.itemConsume(r => { calls++; Assert.Equal((2, "test", "0"), (r.qty, r.uid, r.new_stock)); }, "test", 2);
         api.itemDetail(r => { calls++; Assert.Equal(("gem", 818), (r.item.uid, r.item.id)); }, "gem");
         api.itemStock(r => { calls++; Assert.Equal(("gem", 1), (r.item.uid, r.stock)); }, "gem");
-        api.getCurrentUserFriends(r => { calls++; Assert.Equal(new[] { "friend_one", "friend_two" }, r.friends.Select(f => f.uid)); });
+        api.getCurrentUserFriends(r =>
+        {
+            calls++;
+            Assert.Equal(new[] { "friend_one", "friend_two" }, r.friends.Select(f => f.uid));
+            Assert.Equal(1482223565844, r.friends[0].timestamp);
+        });
         api.getUser(r => { calls++; Assert.Equal(("199", "other_user"), (r.id, r.uid)); }, 199);
         api.getSize(r => { calls++; Assert.Equal((1080, 1920), (r.width, r.height)); });
         api.share(r => { calls++; Assert.Equal(new[] { 5, 199 }, r.users); }, new[] { 5 });
@@ -120,6 +138,11 @@ public class ApiTests
         api.debug = true;
         Assert.False(api.isSimulationMode());
         Assert.Contains(LeChuckAPI.unityAPILoaderUrl, Engine.externalEvals.Single());
+        Assert.Equal(LeChuckAPI.unityAPILoaderUrl, LoadedScriptSource(""));
+        string otherVersion = LeChuckAPI.unityAPILoaderUrl.Replace("unity/loader.js", "v2/latest.js");
+        Assert.Equal(LeChuckAPI.unityAPILoaderUrl.Replace("unity/loader.js", "v2/unity/loader.js"),
+            LoadedScriptSource("?mp_api_js_url=" + Uri.EscapeDataString(otherVersion)));
+        Assert.Equal(LeChuckAPI.unityAPILoaderUrl, LoadedScriptSource("?mp_api_js_url=" + Uri.EscapeDataString("https://example.com/latest.js")));
         bool? readySimulationMode = null;
         api.onReady((sim, info, user) => readySimulationMode = sim);
         Engine.Run(1.5f);

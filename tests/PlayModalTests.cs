@@ -61,8 +61,17 @@ public class PlayModalTests
         tutorialObject.showTutorial = tutorial;
         (tutorialObject.pointer = Child(root, "p")).SetActive(false);
         (play.gameplayBoot = root.AddComponent<GameplayBoot>()).helpPointerScriptTutorial = tutorialObject;
-        GameObject endObject = ModalChild(root, "end");
-        end = endObject.AddComponent<TCEndGameModal>();
+        end = BuildEnd(root);
+        GameObject cheatObject = ModalChild(root, "c");
+        (cheat = cheatObject.AddComponent<TCCheatGameModal>()).framerateCounter =
+            AddComponentOnChild<Text>(cheatObject);
+        root.SetActive(true);
+    }
+
+    static TCEndGameModal BuildEnd(GameObject parent)
+    {
+        GameObject endObject = ModalChild(parent, "end");
+        TCEndGameModal end = endObject.AddComponent<TCEndGameModal>();
         end.starsColor = AddComponentOnThreeChildren<Image>(endObject);
         end.starsEmpty = AddComponentOnThreeChildren<Image>(endObject);
         end.starsTexts = AddComponentOnThreeChildren<Text>(endObject);
@@ -73,10 +82,7 @@ public class PlayModalTests
         end.chefAnimator = AddComponentOnChild<Animator>(endObject);
         end.bestiaryBubble = Child(endObject, "b"); end.helpObject = Child(endObject, "h");
         end.useHelpObject = Child(endObject, "u"); end.getHelpObject = Child(endObject, "g");
-        GameObject cheatObject = ModalChild(root, "c");
-        (cheat = cheatObject.AddComponent<TCCheatGameModal>()).framerateCounter =
-            AddComponentOnChild<Text>(cheatObject);
-        root.SetActive(true);
+        return end;
     }
 
     static int Loads() => Engine.log.Count(l => l.Contains("Requested video"));
@@ -134,6 +140,18 @@ public class PlayModalTests
         Engine.Run(1);
         Assert.Equal("TC5World", SceneManager.GetActiveScene().name);
         Assert.True(Object.FindObjectsOfType<WorldSelectionManager>()[0].currentWorld.isOpen);
+    }
+
+    [Fact]
+    public void EndOpensBeforeItsObjectIsEnabled()
+    {
+        Boot(1);
+        GameObject parent = new GameObject("late");
+        parent.SetActive(false);
+        TCEndGameModal late = BuildEnd(parent);
+        late.OpenModal(3);
+        Assert.True(late.GetComponent<GenericModal>().isOpen && On(late.panelSuccess) && !On(late.panelFail));
+        Assert.Equal("3", late.chefAnimator.lastPlayedState);
     }
 
     [Fact]

@@ -137,10 +137,10 @@ public class WorldTests
         Assert.True(animator.GetBool("showLevelsScreenFast") && !animator.GetBool("showLevelsScreen") && !worldSelectionBG.plane.activeSelf);
         worldSelectionManager.CloseWorld();
 
-        // locked (one level: the other items untouched): not opened, logged
+        // locked (one level: the other items off): not opened, logged
         worldSelectionManager.GoNext();
         Assert.Same(secondWorld.worldConfig.worldLevels[0], worldSelectionManager.worldLevelItems[0].level);
-        Assert.Equal(new[] { "1", "2", "3" }, worldSelectionManager.worldLevelItems.Select(i => i.levelNumberText.text));
+        Assert.Equal(new[] { true, false, false }, worldSelectionManager.worldLevelItems.Select(i => i.gameObject.activeSelf));
         secondWorld.OpenWorld();
         worldSelectionManager.OpenWorldFast();
         Assert.False(secondWorld.isOpen || animator.GetBool("showLevelsScreen") || animator.GetBool("showLevelsScreenFast"));

@@ -1,7 +1,7 @@
-// Stand-in for the Audience Network ad SDK (an ad service, not rebuilt): a load is answered on the
-// next frame through the load delegate (or the error delegate while AdSettings.failLoads is set),
-// and a shown ad reports its impression, then (rewarded) completion, then close on the next frame.
-// No ad is ever fetched or displayed. Not the SDK's code.
+// Stand-in for the Audience Network ad SDK (an ad service, not rebuilt): a load logs its placement
+// and is answered on the next frame through the load delegate (or the error delegate while
+// AdSettings.failLoads is set), and a shown ad reports its impression, then (rewarded) completion,
+// then close on the next frame. No ad is ever fetched or displayed. Not the SDK's code.
 using System;
 using UnityEngine;
 
@@ -42,6 +42,7 @@ namespace AudienceNetwork
 
         public bool LoadAd()
         {
+            Debug.Log("Audience Network stand-in: loading " + placementId);
             Engine.Later(() =>
             {
                 if (disposed)

@@ -295,8 +295,16 @@ namespace com.lantavik.gamemgmt
 			AudioManagerClip soundInChannel = GetThemePlayingInChannel(channel);
 
 			float prevVolume = soundInChannel.source.volume;
+			bool musicTurnedOff = !gameManager.gamePlayerPrefs.musicSetting;
 			while(soundInChannel.source.volume > 0)
 			{
+				// The fade-out of the music turned off is dropped, and the theme left playing,
+				// once the music is turned back on.
+				if(soundName == null && musicTurnedOff && gameManager.gamePlayerPrefs.musicSetting)
+				{
+					soundInChannel.source.volume = prevVolume;
+					yield break;
+				}
 				soundInChannel.source.volume -= 0.05f;
 				yield return new WaitForSecondsRealtime(delay);
 			}

@@ -91,8 +91,7 @@ namespace com.lantavik.gamemgmt
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 string placement = string.Empty;
-                // The Android placement id is used on iOS too; the iOS fields are never read.
-                placement = bannerPlacementAndroid;
+                placement = Application.platform == RuntimePlatform.IPhonePlayer ? bannerPlacementiOS : bannerPlacementAndroid;
 
                 // An empty placement leaves no ad view, so ShowBannerAd does nothing until a valid
                 // id is set.
@@ -172,13 +171,15 @@ namespace com.lantavik.gamemgmt
             if (rewardedVideoAd != null && rewardedVideoAvailable && !forceReload)
                 return;
 
+            if (rewardedVideoAd != null)
+                rewardedVideoAd.Dispose();
             rewardedVideoAd = null;
             rewardedVideoAvailable = false;
 
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 string placement = string.Empty;
-                placement = rewardedVideoPlacementAndroid;
+                placement = Application.platform == RuntimePlatform.IPhonePlayer ? rewardedVideoPlacementiOS : rewardedVideoPlacementAndroid;
 
                 // An empty placement returns without invoking either load callback.
                 if (placement == string.Empty)
@@ -275,9 +276,8 @@ namespace com.lantavik.gamemgmt
                             if (callbackOK != null)
                             {
                                 callbackOK();
-                                // The next ad is only requested when a callbackOK was given.
-                                LoadRewardedVideoAd();
                             }
+                            LoadRewardedVideoAd();
                         }
                     });
 
@@ -291,8 +291,8 @@ namespace com.lantavik.gamemgmt
                             if (callbackOK != null)
                             {
                                 callbackOK();
-                                LoadRewardedVideoAd();
                             }
+                            LoadRewardedVideoAd();
                         }
                     });
 
@@ -308,8 +308,8 @@ namespace com.lantavik.gamemgmt
                             if (callbackOK != null)
                             {
                                 callbackOK();
-                                LoadRewardedVideoAd();
                             }
+                            LoadRewardedVideoAd();
                         }
                     });
 
@@ -348,6 +348,8 @@ namespace com.lantavik.gamemgmt
         /// </summary>
         public void LoadInterstitialAd(UnityAction callbackLoadedOK = null, UnityAction callbackLoadedKO = null)
         {
+            if (interstitialAd != null)
+                interstitialAd.Dispose();
             interstitialAd = null;
             interstitialAdLoaded = false;
 
@@ -356,7 +358,7 @@ namespace com.lantavik.gamemgmt
                 DebugMsg("Loading interstitial");
 
                 string placement = string.Empty;
-                placement = interstitialPlacementAndroid;
+                placement = Application.platform == RuntimePlatform.IPhonePlayer ? interstitialPlacementiOS : interstitialPlacementAndroid;
 
                 if (placement == string.Empty)
                 {

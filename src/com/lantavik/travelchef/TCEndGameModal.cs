@@ -220,6 +220,13 @@ namespace com.lantavik.travelchef
 
         public void OpenModal(int totalStars)
         {
+            // Before OnEnable and Start have run, the references they set are looked up here.
+            if (modal == null)
+            {
+                modal = gameObject.GetComponent<GenericModal>();
+                gameManager = TravelChefGameManager.instance;
+                gamePlayManager = GamePlayManager.instance;
+            }
             // Initialize runs before the open, so panels and stars are set before the modal
             // appears.
             Initialize(totalStars);

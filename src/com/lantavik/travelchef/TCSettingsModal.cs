@@ -29,8 +29,10 @@ namespace com.lantavik.travelchef {
 				return;
 			}
 			vibrationGO.SetActive(true);
-			// Listeners are added on every Initialize without removal, so reopening the modal
+			// The previous opening's listeners are removed first, so reopening the modal never
 			// stacks duplicate handlers.
+			musicToggle.onSwitchOn.RemoveAllListeners();
+			musicToggle.onSwitchOff.RemoveAllListeners();
 			musicToggle.onSwitchOn.AddListener(() => {
 				// Scenes whose name contains "World" switch to the jungle theme instead of the
 				// default music.
@@ -50,6 +52,8 @@ namespace com.lantavik.travelchef {
 				musicToggle.DoSwitchOff();
 			}
 
+			soundsToggle.onSwitchOn.RemoveAllListeners();
+			soundsToggle.onSwitchOff.RemoveAllListeners();
 			soundsToggle.onSwitchOn.AddListener(() => {
 				gameManager.audioManager.SetSounds(true, false);
 			});
@@ -62,6 +66,8 @@ namespace com.lantavik.travelchef {
 				soundsToggle.DoSwitchOff();
 			}
 
+			vibrationToggle.onSwitchOn.RemoveAllListeners();
+			vibrationToggle.onSwitchOff.RemoveAllListeners();
 			vibrationToggle.onSwitchOn.AddListener(() => {
 				gameManager.vibrationManager.SetVibration(true);
 			});

@@ -307,6 +307,11 @@ namespace com.lantavik.travelchef
                     world.worldSelectionManager = this;
                     world.SetUp(worldLevels[index]);
                 }
+                // Slots beyond this world's levels are put OFF.
+                for (; index < worldLevelItems.Length; index++)
+                {
+                    this.worldLevelItems[index].gameObject.SetActive(false);
+                }
             }
             else
             {
