@@ -71,18 +71,18 @@ public class PlayModalTests
     static TCEndGameModal BuildEnd(GameObject parent)
     {
         GameObject endObject = ModalChild(parent, "end");
-        TCEndGameModal end = endObject.AddComponent<TCEndGameModal>();
-        end.starsColor = AddComponentOnThreeChildren<Image>(endObject);
-        end.starsEmpty = AddComponentOnThreeChildren<Image>(endObject);
-        end.starsTexts = AddComponentOnThreeChildren<Text>(endObject);
-        end.panelSuccess = Child(endObject, "win"); end.panelFail = Child(endObject, "f");
-        end.panelPromo = Child(endObject, "pr");
-        (end.pleaseWaitPanel = Child(endObject, "w")).SetActive(false);
-        end.buttonNextLevel = AddComponentOnChild<Button>(endObject);
-        end.chefAnimator = AddComponentOnChild<Animator>(endObject);
-        end.bestiaryBubble = Child(endObject, "b"); end.helpObject = Child(endObject, "h");
-        end.useHelpObject = Child(endObject, "u"); end.getHelpObject = Child(endObject, "g");
-        return end;
+        TCEndGameModal endGameModal = endObject.AddComponent<TCEndGameModal>();
+        endGameModal.starsColor = AddComponentOnThreeChildren<Image>(endObject);
+        endGameModal.starsEmpty = AddComponentOnThreeChildren<Image>(endObject);
+        endGameModal.starsTexts = AddComponentOnThreeChildren<Text>(endObject);
+        endGameModal.panelSuccess = Child(endObject, "win"); endGameModal.panelFail = Child(endObject, "f");
+        endGameModal.panelPromo = Child(endObject, "pr");
+        (endGameModal.pleaseWaitPanel = Child(endObject, "w")).SetActive(false);
+        endGameModal.buttonNextLevel = AddComponentOnChild<Button>(endObject);
+        endGameModal.chefAnimator = AddComponentOnChild<Animator>(endObject);
+        endGameModal.bestiaryBubble = Child(endObject, "b"); endGameModal.helpObject = Child(endObject, "h");
+        endGameModal.useHelpObject = Child(endObject, "u"); endGameModal.getHelpObject = Child(endObject, "g");
+        return endGameModal;
     }
 
     static int Loads() => Engine.log.Count(l => l.Contains("Requested video"));
