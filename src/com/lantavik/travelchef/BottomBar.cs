@@ -58,7 +58,7 @@ namespace com.lantavik.travelchef
 
         void Initialize()
         {
-            UpdateSuplyBoxes();
+            UpdateSupplyBoxes();
             UpdateAddButton();
             UpdateTotalStars();
             // A non-null GamePlayManager means this bar sits in the play scene; the value is read
@@ -238,7 +238,7 @@ namespace com.lantavik.travelchef
             StartCoroutine("UpdateTotalStarsCoroutine");
         }
 
-        private void UpdateSuplyBoxes()
+        private void UpdateSupplyBoxes()
         {
             StopCoroutine("UpdateSupplyBoxesCoroutine");
             StartCoroutine("UpdateSupplyBoxesCoroutine");

@@ -33,7 +33,7 @@ namespace com.lantavik.travelchef
             gameManager = TravelChefGameManager.instance;
             adsManager = gameManager.adsManager;
 
-            UpdateSuplyBoxes();
+            UpdateSupplyBoxes();
             UpdateVideoButtonAvailable();
 
             videoButton.onClick.AddListener(VideoButtonOnClick);
@@ -103,7 +103,7 @@ namespace com.lantavik.travelchef
             gameManager.modalViewedVideo.OpenModal(true, false);
         }
 
-        private void UpdateSuplyBoxes()
+        private void UpdateSupplyBoxes()
         {
             StopCoroutine("UpdateSupplyBoxesCoroutine");
             StartCoroutine("UpdateSupplyBoxesCoroutine");
