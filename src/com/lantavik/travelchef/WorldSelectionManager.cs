@@ -129,9 +129,7 @@ namespace com.lantavik.travelchef
         private IEnumerator GoToStartWorldCoroutine()
         {
             WorldSelectionFG startWorld = null;
-            int startWorldIdx = this.currentWorldIdx;
-
-            startWorldIdx = this.GameManager().GetPlayerPrefs().currentWorldIdx;
+            int startWorldIdx = this.GameManager().GetPlayerPrefs().currentWorldIdx;
             
             if (startWorldIdx >= 0 && startWorldIdx < this.worldsSelectionFG.Length)
             {
@@ -207,17 +205,16 @@ namespace com.lantavik.travelchef
         {
             if (this.currentWorld != null && !this.currentWorld.isOpen)
             {
-                int nextIdx = this.currentWorldIdx - 1;
-                if (nextIdx >= 0)
+                int prevIdx = this.currentWorldIdx - 1;
+                if (prevIdx >= 0)
                 {
-                    this.GoTo(nextIdx);
+                    this.GoTo(prevIdx);
                 }
             }
         }
 
         public void GoTo(int worldIndex, bool instant = false)
         {
-            int oldIdx = this.currentWorldIdx;
             WorldSelectionFG oldWorld = this.currentWorld;
 
             if (this.worldsSelectionFG.Length > worldIndex)
@@ -285,7 +282,7 @@ namespace com.lantavik.travelchef
 
         public void SetWorldLevels()
         {
-            WorldLevelItem world;
+            WorldLevelItem levelItem;
             int index = 0;
             WorldLevelScriptableObject[] worldLevels = this.currentWorld.worldConfig.worldLevels;
 
@@ -298,14 +295,13 @@ namespace com.lantavik.travelchef
                 this.worldStarsUnlocked.text = GameManager().GetPlayerPrefs().GetPlayerStarsForWorld(this.currentWorld.worldConfig.number) + "/" + this.currentWorld.worldConfig.totalStars;
                 this.worldStarsBG.color = this.currentWorld.worldConfig.selectionBGColor;
 
-                index = 0;
                 for (; index < worldLevels.Length && index < worldLevelItems.Length; index++)
                 {
-                    world = this.worldLevelItems[index];
-                    world.gameObject.SetActive(true);
-                    world.Clean();
-                    world.worldSelectionManager = this;
-                    world.SetUp(worldLevels[index]);
+                    levelItem = this.worldLevelItems[index];
+                    levelItem.gameObject.SetActive(true);
+                    levelItem.Clean();
+                    levelItem.worldSelectionManager = this;
+                    levelItem.SetUp(worldLevels[index]);
                 }
                 // Slots beyond this world's levels are put OFF.
                 for (; index < worldLevelItems.Length; index++)
