@@ -149,7 +149,7 @@ namespace com.lantavik.travelchef
 
             gameManager.modalsManagerHandler.OpenModal("bestiary", () =>
             {
-                if (inPlayScene && inPlayScene)
+                if (inPlayScene)
                 {
                     GamePlayManager.instance.PauseDraw(false);
                 }
@@ -165,7 +165,7 @@ namespace com.lantavik.travelchef
 
             gameManager.modalsManagerHandler.OpenModal("achievements", () =>
             {
-                if (inPlayScene && inPlayScene)
+                if (inPlayScene)
                 {
                     GamePlayManager.instance.PauseDraw(false);
                 }
