@@ -86,7 +86,7 @@ namespace com.lantavik.gamemgmt
 
 		public void StopAll()
 		{
-            AudioSource[] audioSources = FindObjectsOfType<AudioSource>() as AudioSource[];
+            AudioSource[] audioSources = FindObjectsOfType<AudioSource>();
 			foreach (AudioSource audio in audioSources)
             {
                 audio.Stop();

@@ -90,8 +90,7 @@ namespace com.lantavik.gamemgmt
 
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                string placement = string.Empty;
-                placement = Application.platform == RuntimePlatform.IPhonePlayer ? bannerPlacementiOS : bannerPlacementAndroid;
+                string placement = Application.platform == RuntimePlatform.IPhonePlayer ? bannerPlacementiOS : bannerPlacementAndroid;
 
                 // An empty placement leaves no ad view, so ShowBannerAd does nothing until a valid
                 // id is set.
@@ -178,8 +177,7 @@ namespace com.lantavik.gamemgmt
 
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                string placement = string.Empty;
-                placement = Application.platform == RuntimePlatform.IPhonePlayer ? rewardedVideoPlacementiOS : rewardedVideoPlacementAndroid;
+                string placement = Application.platform == RuntimePlatform.IPhonePlayer ? rewardedVideoPlacementiOS : rewardedVideoPlacementAndroid;
 
                 // An empty placement returns without invoking either load callback.
                 if (placement == string.Empty)
@@ -357,8 +355,7 @@ namespace com.lantavik.gamemgmt
             {
                 DebugMsg("Loading interstitial");
 
-                string placement = string.Empty;
-                placement = Application.platform == RuntimePlatform.IPhonePlayer ? interstitialPlacementiOS : interstitialPlacementAndroid;
+                string placement = Application.platform == RuntimePlatform.IPhonePlayer ? interstitialPlacementiOS : interstitialPlacementAndroid;
 
                 if (placement == string.Empty)
                 {

@@ -107,7 +107,7 @@ namespace com.lantavik.travelchef
             {
                 // FPS is worked out from one frame's unscaled delta: a delta of 0.0167 s shows 60
                 // FPS.
-                framerateCounter.text = (Mathf.RoundToInt(1 / Time.unscaledDeltaTime)).ToString() + " FPS";
+                framerateCounter.text = Mathf.RoundToInt(1 / Time.unscaledDeltaTime).ToString() + " FPS";
             }
         }
     }

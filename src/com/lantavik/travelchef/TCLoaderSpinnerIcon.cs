@@ -18,8 +18,6 @@ namespace com.lantavik.travelchef
 
         void Start()
         {
-            TravelChefGameManager gameManager = TravelChefGameManager.instance;
-
             // With an empty sprite list the current sprite is kept.
             if (image != null && availableSprites.Length > 0)
             {
